@@ -1,0 +1,33 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Scrolls credits from maxValue down to minValue at a third of a unit per second, then starts
+/// again at maxValue.
+/// </summary>
+public class CreditsScroll : MonoBehaviour
+{
+
+    [SerializeField]
+    private float minValue, maxValue;
+    private float value;
+    // Start is called before the first frame update
+    void Start()
+    {
+        value = maxValue;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        value -= Time.deltaTime / 3;
+
+        GetComponent<Scrollbar>().value = value;
+        // Compares the value as read back from the scrollbar, which keeps it within 0 to 1, so a
+        // minValue of 0 or less never resets the scroll.
+        if(GetComponent<Scrollbar>().value < minValue)
+        {
+            value = maxValue;
+        }
+    }
+}
