@@ -82,7 +82,7 @@ public class AudioManager : MonoBehaviour
         get { return audioSourcesPool.Length; }
     }
 
-	public void Play(string name, GameObject gameObject, string audioMixerGroup = null, bool isLoop = false, bool isInterupt = false, bool IsSpatialized = false)
+	public void Play(string name, GameObject gameObject, string audioMixerGroup = null, bool loop = false, bool isInterupt = false, bool positional = false)
 	{
 		AudioClip targetClip = null;
 		audioClips.TryGetValue(name, out targetClip);
@@ -100,7 +100,7 @@ public class AudioManager : MonoBehaviour
 					audioSource.Source.outputAudioMixerGroup = audioMixer.FindMatchingGroups(audioMixerGroup)[0];
 				else
 					audioSource.Source.outputAudioMixerGroup = audioMixer.FindMatchingGroups("Master")[0];
-				audioSource.Source.loop = isLoop;
+				audioSource.Source.loop = loop;
 				audioSource.Source.Play();
 				break;
 			}

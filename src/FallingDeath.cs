@@ -12,7 +12,7 @@ public class FallingDeath : MonoBehaviour
             collider.GetComponent<PlayerControler>().Die("PlayerFallDeath");
             // Random impulse torque so the fall death tumbles differently each time.
             collider.GetComponent<PlayerControler>().gameObject.GetComponent<Rigidbody>().AddTorque(new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1f, 1f)), ForceMode.Impulse);
-            FindObjectOfType<CameraKit>().ChangeAnimatorState(CameraKit.CameraState.DIE_ANIMATOR);
+            FindObjectOfType<CameraKit>().ChangeAnimatorState((int)CameraKit.AnimatorState.DEATH);
         }
         if (collider.GetComponent<Beclier>() || collider.GetComponent<PunchGouin>())
         {
