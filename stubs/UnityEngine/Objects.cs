@@ -104,8 +104,9 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        /// <summary>The object itself is searched whatever its state; below it, only active objects unless asked.</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
-            Engine.Subtree(transform).Where(t => includeInactive || t.gameObject.activeInHierarchy)
+            Engine.Subtree(transform).Where(t => includeInactive || t == transform || t.gameObject.activeInHierarchy)
                 .SelectMany(t => t.gameObject.components).OfType<T>().ToArray();
         public T GetComponentInParent<T>()
         {
