@@ -104,10 +104,15 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        /// <summary>The object itself is searched whatever its state; below it, only active objects unless asked.</summary>
+        /// <summary>
+        /// The object itself is searched whatever its state; below it, unless asked, only objects active
+        /// up to it.
+        /// </summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
-            Engine.Subtree(transform).Where(t => includeInactive || t == transform || t.gameObject.activeInHierarchy)
+            Engine.Subtree(transform).Where(t => includeInactive || ActiveUpTo(t))
                 .SelectMany(t => t.gameObject.components).OfType<T>().ToArray();
+        bool ActiveUpTo(Transform t) => t == transform || (t.gameObject.activeSelf && ActiveUpTo(t.parent));
+
         public T GetComponentInParent<T>()
         {
             for (Transform t = transform; t != null; t = t.parent)
@@ -132,6 +137,8 @@ namespace UnityEngine
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
+        bool ActiveUpTo(Transform t) => t == transform || (t.gameObject.activeSelf && ActiveUpTo(t.parent));
+
         public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
     }
 
