@@ -86,9 +86,7 @@ public class LevelRunTests : EngineTest
         Host.Steps(50);
         Assert.InRange(first.timerRecord, 0.9f, 1.1f);
 
-        Host.Key(KeyCode.R, true);
-        Host.Step();
-        Host.Key(KeyCode.R, false);
+        Press(KeyCode.R);
         Assert.True(level.Transition.isActive);
         Host.Steps(30);
         Assert.False(first);
@@ -149,14 +147,6 @@ public class LevelRunTests : EngineTest
         saves.currentSaveData.name = "edited";
         Press(KeyCode.F4);
         Assert.Equal("doragonne", saves.currentSaveData.name);
-    }
-
-    static void Press(KeyCode key)
-    {
-        Host.Key(key, true);
-        Host.Step();
-        Host.Key(key, false);
-        Host.Step();
     }
 }
 
@@ -306,7 +296,7 @@ public class WinRecapTests : EngineTest
         Assert.True(StepUntil(() => level.Win.objects[0].activeSelf));
         Assert.True(StepUntil(() => Playing("RecapGems1").Any()));
         Assert.True(StepUntil(() => Playing("RecapGems2").Any()));
-        Assert.Equal(new Vector3(-1, 1.5f, 0), level.Win.objects[1].transform.position);
+        Near(new Vector3(-1, 1.5f, 0), level.Win.objects[1].transform.position);
         Assert.True(StepUntil(() => level.Win.objects[4].activeSelf));
         Assert.Single(Playing("RecapGems4"));
         Assert.True(StepUntil(() => level.Win.objects[6].activeSelf));

@@ -166,7 +166,7 @@ namespace UnityEngine
                 float m02 = 2 * (x * z + w * y), m12 = 2 * (y * z - w * x), m22 = 1 - 2 * (x * x + y * y);
                 float m10 = 2 * (x * y + w * z), m11 = 1 - 2 * (x * x + z * z);
                 float m00 = 1 - 2 * (y * y + z * z), m20 = 2 * (x * z - w * y);
-                float ex = (float)Math.Asin(Mathf.Clamp(-m12, -1, 1));
+                float ex = (float)Math.Atan2(-m12, Math.Sqrt(m02 * m02 + m22 * m22));
                 float ey, ez;
                 if (Math.Abs(m12) < 0.99999f)
                 {
