@@ -33,8 +33,6 @@ public class PlayerTests : EngineTest
     public void FallsThenLandsOnTheGround()
     {
         LevelObjects level = Level();
-        // The first landing snaps the player onto the ground once.
-        Host.Step();
         level.Player.transform.position = new Vector3(0, 4, 0);
         Animator anim = level.Player.GetComponentInChildren<Animator>();
         Host.Steps(20);
@@ -136,7 +134,6 @@ public class LadderTests : EngineTest
     public void ClimbsDownFromTheTopAndLeavesOnTheGround()
     {
         LevelObjects level = LadderLevel();
-        Host.Step();
         level.Player.transform.SetPositionAndRotation(new Vector3(0, 4, 7), Quaternion.Euler(0, 180, 0));
         Host.Axis("Vertical", -1);
         Assert.True(StepUntil(() => level.Player.IsClimping, 100));
