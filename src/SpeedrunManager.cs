@@ -72,11 +72,18 @@ public class SpeedrunManager : MonoBehaviour
         }
         else
         {
+            // The run's total is the sum of its level timers.
+            for (int i = 0; i < currentRun.runs[(int)type].timers.Length; i++)
+            {
+                currentRun.runs[(int)type].totalTime += currentRun.runs[(int)type].timers[i];
+            }
             // A tie also overwrites the stored run.
             if(currentRun.runs[(int)type].totalTime <= previousRun.runs[(int)type].totalTime)
             {
+                // The other type keeps its stored run.
+                previousRun.runs[(int)type] = currentRun.runs[(int)type];
                 string json = Application.streamingAssetsPath + "/Speedruns/save" + saveManager.currentSave.ToString() + ".json";
-                string save = JsonUtility.ToJson(currentRun, true);
+                string save = JsonUtility.ToJson(previousRun, true);
                 System.IO.File.WriteAllText(json, save);
             }
             SceneManager.LoadScene("SaveChoiceMenu");
