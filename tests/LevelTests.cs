@@ -331,14 +331,6 @@ public class PauseTests : EngineTest
         menu.startMenu.AddComponent<FindCameraStartMenu>();
     });
 
-    static void Press(string button)
-    {
-        Host.Axis(button, 1);
-        Host.Step();
-        Host.Axis(button, 0);
-        Host.Step();
-    }
-
     [Fact]
     public void CancelOpensAndFreezesButtonBOrCancelCloses()
     {

@@ -26,14 +26,6 @@ public class MenuTests : EngineTest
         return events;
     }
 
-    static void PressButton(string button)
-    {
-        Host.Axis(button, 1);
-        Host.Step();
-        Host.Axis(button, 0);
-        Host.Step();
-    }
-
     /// <summary>A screen that grows to its target, and shrinks away on ButtonB.</summary>
     static GameObject Screen(string name, GameObject first = null, GameObject next = null)
     {
@@ -136,7 +128,7 @@ public class MenuTests : EngineTest
         Assert.Single(Playing("lithium"));
         Assert.Single(Playing("selectButton2"));
 
-        PressButton("ButtonB");
+        Press("ButtonB");
         Assert.Equal("MainMenu", Scene);
         Object.FindObjectOfType<Menus>().LoadSceneWithMusic("LevelChoiceMenu");
         Host.Steps(2);
@@ -145,7 +137,7 @@ public class MenuTests : EngineTest
         Host.Steps(2);
         Assert.Empty(Playing("lithium"));
 
-        PressButton("ButtonB");
+        Press("ButtonB");
         Assert.Equal("MainMenu", Scene);
         Object.FindObjectOfType<Menus>().QuitGame();
         Assert.True(Host.QuitRequested);
@@ -166,11 +158,11 @@ public class MenuTests : EngineTest
         menus.OpenScreen(screen);
         Assert.True(screen.GetComponent<ScreenAppear>().enabled);
         Assert.Single(Playing("selectButton1"));
-        PressButton("ButtonB");
+        Press("ButtonB");
         Assert.Equal("SaveChoiceMenu", Scene);
 
         menus.LastObjectBack = screen;
-        PressButton("ButtonB");
+        Press("ButtonB");
         Assert.Equal("MainMenu", Scene);
     }
 
@@ -195,7 +187,7 @@ public class MenuTests : EngineTest
         Assert.True(screen.GetComponent<ScreenDisappear>().enabled);
         Assert.Same(first, events.currentSelectedGameObject);
 
-        PressButton("ButtonB");
+        Press("ButtonB");
         Assert.Single(Playing("closeScreen"));
         Assert.True(StepUntil(() => !screen.activeSelf, 50));
         Assert.False(screen.GetComponent<ScreenDisappear>().enabled);

@@ -28,12 +28,6 @@ public class SelectionTests : EngineTest
         return panel;
     }
 
-    static GameObject Texts(string name, int count)
-    {
-        GameObject texts = Make(name);
-        for (int i = 0; i < count; i++) Make(name + i, texts.transform, typeof(Text));
-        return texts;
-    }
 
     static GameObject Arrows()
     {
@@ -362,12 +356,6 @@ public class SpeedrunTests : EngineTest
         return records;
     }
 
-    static GameObject Texts(string name, int count)
-    {
-        GameObject texts = Make(name);
-        for (int i = 0; i < count; i++) Make(name + i, texts.transform, typeof(Text));
-        return texts;
-    }
 
     [Fact]
     public void RecordsShowWorldTimesAndTotalOrNoRecord()

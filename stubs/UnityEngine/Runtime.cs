@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public static float deltaTime, unscaledDeltaTime, time;
         public static float timeScale = 1;
-        public static int frameCount;
     }
 
     public enum KeyCode
