@@ -86,16 +86,13 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point, normal;
-        public float distance;
         public Collider collider;
-        public Transform transform => collider.transform;
     }
 
     public class Collision
     {
         public Collider collider;
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 
     public static class Physics
@@ -185,7 +182,7 @@ namespace UnityEngine
                 Vector3 normal = Vector3.zero;
                 float sign = (axis == 0 ? d.x : axis == 1 ? d.y : d.z) > 0 ? -1 : 1;
                 if (axis == 0) normal.x = sign; else if (axis == 1) normal.y = sign; else normal.z = sign;
-                hitInfo = new RaycastHit { point = origin + d * tEnter, normal = normal, distance = tEnter, collider = c };
+                hitInfo = new RaycastHit { point = origin + d * tEnter, normal = normal, collider = c };
             }
             return found;
         }
