@@ -97,7 +97,6 @@ static class Program
             ScreenAppear appear = panel.AddComponent<ScreenAppear>();
             appear.scale = new Vector3(0.1f, 0.1f, 1);
             appear.targetPos = (RectTransform)Make("PanelTarget", winUI.canvasWin.transform, typeof(RectTransform)).transform;
-            appear.enabled = false;
             winUI.objects = new GameObject[7];
             for (int i = 0; i < winUI.objects.Length; i++) winUI.objects[i] = Make("Recap" + i, panel.transform, typeof(RectTransform), typeof(Text));
             winUI.objects[4].GetComponent<Text>().text = "Time ";

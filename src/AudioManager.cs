@@ -88,9 +88,9 @@ public class AudioManager : MonoBehaviour
 		audioClips.TryGetValue(name, out targetClip);
 		foreach (AudioSourceContainer audioSource in audioSourcesPool)
 		{
-			// Takes the first idle source; a busy source with the same name ends the search, so
-			// one name never plays twice at once.
-			if (!audioSource.Source.isPlaying)
+			// Takes the first idle source unless a busy source already has the name; that one ends
+			// the search, so one name never plays twice at once.
+			if (!audioSource.Source.isPlaying && !System.Array.Exists(audioSourcesPool, s => s.Source.isPlaying && s.name == name))
 			{
 				audioSource.name = name;
 				audioSource.SoundingObject = gameObject;

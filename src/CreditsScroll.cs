@@ -23,9 +23,7 @@ public class CreditsScroll : MonoBehaviour
         value -= Time.deltaTime / 3;
 
         GetComponent<Scrollbar>().value = value;
-        // Compares the value as read back from the scrollbar, which keeps it within 0 to 1, so a
-        // minValue of 0 or less never resets the scroll.
-        if(GetComponent<Scrollbar>().value < minValue)
+        if(value < minValue)
         {
             value = maxValue;
         }

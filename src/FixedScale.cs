@@ -19,7 +19,7 @@ public class FixedScale : MonoBehaviour
     {
         if (transform.lossyScale != baseLossScale)
         {
-            transform.localScale = new Vector3(1 / transform.lossyScale.x / baseLossScale.x * transform.localScale.x, 1 / transform.lossyScale.y / baseLossScale.y * transform.localScale.y, 1 / transform.lossyScale.z / baseLossScale.z * transform.localScale.z);
+            transform.localScale = new Vector3(1 / transform.lossyScale.x * baseLossScale.x * transform.localScale.x, 1 / transform.lossyScale.y * baseLossScale.y * transform.localScale.y, 1 / transform.lossyScale.z * baseLossScale.z * transform.localScale.z);
         }
     }
 }

@@ -35,7 +35,7 @@ public class Ladder : MonoBehaviour
             var vector1 = test.Direction;
             // Angle between the player's direction and the way into the ladder; climbing from
             // below needs under 40 degrees.
-            var test2 = Mathf.Acos(Vector3.Dot(-vector, vector1) / (-vector).magnitude * vector1.magnitude) * Mathf.Rad2Deg;
+            var test2 = Mathf.Acos(Vector3.Dot(-vector, vector1) / ((-vector).magnitude * vector1.magnitude)) * Mathf.Rad2Deg;
             if (test2 < 40)
             {
                 test.IsClimping = true;
@@ -49,7 +49,7 @@ public class Ladder : MonoBehaviour
             var vector = this.transform.forward;
             var vector1 = test.Direction;
             // From above the player has to move along the ladder's forward, within 50 degrees.
-            var test2 = Mathf.Acos(Vector3.Dot(vector,vector1) / vector.magnitude * vector1.magnitude) * Mathf.Rad2Deg;
+            var test2 = Mathf.Acos(Vector3.Dot(vector,vector1) / (vector.magnitude * vector1.magnitude)) * Mathf.Rad2Deg;
             if (test2 < 50)
             {
                 test.IsClimping = true;

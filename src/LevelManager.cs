@@ -240,6 +240,8 @@ public class LevelManager : MonoBehaviour
     public void LevelWinned()
     {
         isLevelWinned = true;
+        // The level is left won, so the next one plays its entrance even after a death here.
+        levelEntrance.noCameraMovement = false;
         playerControler.Celebrate();
         FindObjectOfType<CameraKit>().ChangeAnimatorState(0);
         Toolbox.Instance.Get<AudioManager>().StopAll();
@@ -258,7 +260,7 @@ public class LevelManager : MonoBehaviour
         }
 
         // Example: 3725.4 s gives hours "01", minutes "02", seconds "05", shown as 01:02:05.
-        string seconds = (timerRecord % 60f).ToString("00");
+        string seconds = Mathf.Floor(timerRecord % 60f).ToString("00");
         string minutes = Mathf.Floor((timerRecord / 60f) % 60f).ToString("00");
         string hours = Mathf.Floor((timerRecord / 60f) / 60f).ToString("00");
 

@@ -135,6 +135,8 @@ public class Menus : MonoBehaviour
         Singleton<Toolbox>.Instance.Get<AudioManager>().Unload("LevelMainMusic");
         Singleton<Toolbox>.Instance.Get<LevelCameraManager>().noCameraMovement = false;
         Singleton<Toolbox>.Instance.Get<SaveManager>().IsWorldChoiceMenu = true;
+        // Story play starts here, so a speedrun opened or finished before ends.
+        Singleton<Toolbox>.Instance.RemoveManager<SpeedrunManager>();
         Singleton<Toolbox>.Instance.Get<LoaderManager>().Load(_name);
     }
 

@@ -51,14 +51,14 @@ public class ObjectActivator : MonoBehaviour, ISwitchable, IInteractable
             Fade();
         }
 
-        // This countdown runs whether or not isAutomated is set.
-        if (currentTimer < 0)
+        // Only an automated cycler counts down.
+        if (isAutomated && currentTimer < 0)
         {
             currentObjectActivated = (currentObjectActivated + 1) % objects.Count;
             ActivateObjects();
             currentTimer = timer;
         }
-        else
+        else if (isAutomated)
         {
             currentTimer -= Time.deltaTime;
         }

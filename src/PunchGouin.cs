@@ -156,6 +156,7 @@ public class PunchGouin : MonoBehaviour
                 else
                 {
                     anim.SetBool("isRecovering", false);
+                    rb.constraints = RigidbodyConstraints.FreezeRotation;
                     currentState = State.Searching;
                 }
                 break;
@@ -241,8 +242,8 @@ public class PunchGouin : MonoBehaviour
             anim.SetBool("isAttacking", false);
             anim.SetBool("isRecovering", true);
 
-            // After the punch, X/Z movement and rotation are frozen. Nothing here clears these
-            // constraints.
+            // After the punch, X/Z movement and rotation are frozen; the recovery's end frees the
+            // movement.
             rb.constraints = RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotation;
 
             isAttacking = false;

@@ -79,7 +79,7 @@ public class RotateBloc : TransformBloc
 
     void Update()
     {
-        if (isActiv && isMoving)
+        if (isActiv && MoveState != EMovState.MS_PAUSE)
         {
             Rotate();
         }
@@ -92,9 +92,9 @@ public class RotateBloc : TransformBloc
         // sens is ±1, the sign of angle; an angle of 0 gives NaN.
         float sens = (m_Rotate[currentRotation].angle) / Mathf.Abs(m_Rotate[currentRotation].angle);
         Truthrotate *= sens;
-        // Compares the quaternion's raw x/y/z components times 57.29578 with the target angle; a
+        // Compares the local rotation's angles, read from -180 to 180, with the target angle; a
         // single looping step skips this and spins forever.
-        if (Vector3.Distance(new Vector3(transform.localRotation.x * 57.29578f, transform.localRotation.y * 57.29578f, transform.localRotation.z * 57.29578f),Truthrotate * m_Rotate[currentRotation].angle * sens ) >= 1f
+        if (Vector3.Distance(new Vector3(Mathf.DeltaAngle(0, transform.localRotation.eulerAngles.x), Mathf.DeltaAngle(0, transform.localRotation.eulerAngles.y), Mathf.DeltaAngle(0, transform.localRotation.eulerAngles.z)),Truthrotate * m_Rotate[currentRotation].angle * sens ) >= 1f
             || isLoop && m_Rotate.Count == 1)
         {
             transform.Rotate(Truthrotate * m_Rotate[currentRotation].speed * Time.deltaTime);

@@ -66,7 +66,7 @@ public class RotatingPlatform : MonoBehaviour, IInteractable, ISwitchable
         {
             float rotation = rotateSpeed * Time.deltaTime; ;
             angleRotation -= rotation;
-            if(angleRotation < 0)
+            if(angleRotation <= 0)
             {
                 // Trims the last step so the total turn is exactly 90 degrees; for example, 5
                 // degrees left and a 7-degree step rotates only 5.

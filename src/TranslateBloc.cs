@@ -292,8 +292,7 @@ public class TranslateBloc : TransformBloc
 
             timerDur += (Time.deltaTime / tr_MovebyUnit.NumberUnitDest) * speedDur;
 
-            // Each leg goes from start to the current waypoint; start is only moved forward when
-            // autoLoop is on.
+            // Each leg goes from start, the waypoint last reached, to the current waypoint.
             transform.position = Vector3.Lerp(start.transform.position, _listPosDest[currDestination].go.transform.position, timerDur);
 
 
@@ -315,6 +314,7 @@ public class TranslateBloc : TransformBloc
             else if (IsNeedToWait == false || _listPosDest[currDestination].isDelayToArrive == false)//changementSens
             {
                 timerDur = 0;
+                start = _listPosDest[currDestination].go;
                 // Without autoLoop it stops at the last waypoint.
                 if (!autoLoop && currDestination < _listPosDest.Count - 1)
                 {
@@ -326,7 +326,6 @@ public class TranslateBloc : TransformBloc
                 {
                     // Ping-pong: it walks up the list, turns at the end, walks down and turns at
                     // index 0.
-                    start = _listPosDest[currDestination].go;
                     if (changerSens == 1)
                     {
                         if (currDestination < _listPosDest.Count - 1)

@@ -77,6 +77,7 @@ public class WinUI : MonoBehaviour
                         if (levelManager.mediumGemCount[0] == 1)
                         {
                             mediumGemBasePos = objects[1].transform.position;
+                            objects[1].SetActive(true);
                             Toolbox.Instance.Get<AudioManager>().Play("gems1", gameObject, "InGame/MainSFX");
                         }
                         else
@@ -86,6 +87,7 @@ public class WinUI : MonoBehaviour
                         if (levelManager.mediumGemCount[1] == 1)
                         {
                             mediumGemBasePos = objects[2].transform.position;
+                            objects[2].SetActive(true);
                             Toolbox.Instance.Get<AudioManager>().Play("gems2", gameObject, "InGame/MainSFX");
                         }
                         else
@@ -95,6 +97,7 @@ public class WinUI : MonoBehaviour
                         if (levelManager.mediumGemCount[2] == 1)
                         {
                             mediumGemBasePos = objects[3].transform.position;
+                            objects[3].SetActive(true);
                             Toolbox.Instance.Get<AudioManager>().Play("gems3", gameObject, "InGame/MainSFX");
                         }
                         else

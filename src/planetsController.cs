@@ -319,8 +319,8 @@ public class PlanetsController : MonoBehaviour
                     
                     float t = Toolbox.Instance.Get<SaveManager>().GetLevelData(worldId, currentMidButtonIndex).timerRecord;
                     // Splits seconds into h:m:s, e.g. 3725 s gives hours 01, minutes 02, seconds
-                    // 05. The seconds part keeps fractions, and ToString rounds it.
-                    string seconds = (t % 60).ToString("00");
+                    // 05.
+                    string seconds = Mathf.Floor(t % 60).ToString("00");
                     string minutes = Mathf.Floor((t / 60) % 60).ToString("00");
                     string hours = Mathf.Floor((t / 60) / 60).ToString("00");
 

@@ -57,6 +57,7 @@ public class SoundTests : EngineTest
         // A clip that does not loop stops once played through; a looping one goes on.
         Host.Steps(20);
         Assert.Empty(Playing("navButton"));
+        audio.Play("music", speaker, "Musics", loop: true);
         Assert.Single(Playing("lithium"));
 
         audio.Play("nav", speaker);

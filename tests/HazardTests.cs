@@ -298,6 +298,8 @@ public class HazardTests : EngineTest
             Set(enemy, "attackPreparationTime", 0.3f);
             Set(enemy, "attackDuration", 0.5f);
             Set(enemy, "recoveringTime", 0.5f);
+            // The player comes from straight behind it.
+            enemy.transform.rotation = Quaternion.identity;
         });
         Animator anim = enemy.GetComponentInChildren<Animator>();
         Host.Steps(5);
@@ -310,10 +312,13 @@ public class HazardTests : EngineTest
         Assert.InRange(enemy.transform.position.z, 6, 6.6f);
         Assert.False(level.Player.isDead);
         Assert.True(StepUntil(() => anim.GetBool("isAttacking"), 30));
+        Assert.True(Vector3.Angle(enemy.transform.forward, -Vector3.forward) < 2);
         Assert.Single(Playing("whoosh_01"));
         Assert.True(StepUntil(() => level.Player.isDead, 30));
         Assert.True(StepUntil(() => anim.GetBool("isRecovering"), 30));
         Assert.True(StepUntil(() => !anim.GetBool("isRecovering"), 40));
+        // It walks back toward its rally point before the level reloads.
+        Assert.True(StepUntil(() => enemy.transform.position.z > 5, 40));
     }
 
     [Fact]
@@ -364,6 +369,7 @@ public class DecorTests : EngineTest
             FixedRotation fixedRotation = upright.AddComponent<FixedRotation>();
             fixedRotation.fixX = fixedRotation.fixZ = true;
             sized = Make("Sized", parent.transform);
+            sized.transform.localScale = Vector3.one * 2;
             sized.AddComponent<FixedScale>();
             counter = Make("Counter", parent.transform);
             counter.AddComponent<counterRotate>();
@@ -388,7 +394,7 @@ public class DecorTests : EngineTest
         Near(Vector3.zero, pinned.transform.position);
         Assert.Equal(0, upright.transform.eulerAngles.x, 2);
         Assert.Equal(0, upright.transform.eulerAngles.z, 2);
-        Near(Vector3.one, sized.transform.lossyScale);
+        Near(Vector3.one * 2, sized.transform.lossyScale);
         Near(Vector3.forward, counter.transform.forward);
     }
 

@@ -365,6 +365,9 @@ public class InteractTests : EngineTest
         ((ISwitchable)cycler).Switch();
         Assert.Equal(new[] { true, false, false }, Active());
 
+        Host.Steps(150);
+        Assert.Equal(new[] { true, false, false }, Active());
+        cycler.isAutomated = true;
         Host.Steps(75);
         Assert.InRange(objects[0].GetComponent<Renderer>().material.GetColor("_BaseColor").a, 0.1f, 0.99f);
         Host.Steps(30);

@@ -248,10 +248,10 @@ public class WinTests : EngineTest
         level.UI.Continue();
         Host.Steps(120);
         level = Level();
-        level.Manager.timerRecord = 3725.4f;
+        level.Manager.timerRecord = 3719.7f;
         TakeBigGem(level, 0);
         Assert.False(level.Win.thereIsNewRecord);
-        Assert.Equal("Time 01:02:05", level.Win.objects[4].GetComponent<Text>().text);
+        Assert.Equal("Time 01:01:59", level.Win.objects[4].GetComponent<Text>().text);
     }
 
     [Fact]
@@ -300,7 +300,7 @@ public class WinRecapTests : EngineTest
         Assert.True(StepUntil(() => level.Win.objects[4].activeSelf));
         Assert.Single(Playing("RecapGems4"));
         Assert.True(StepUntil(() => level.Win.objects[6].activeSelf));
-        Assert.True(level.Win.objects[5].activeSelf);
+        Assert.All(level.Win.objects, o => Assert.True(o.activeSelf));
     }
 
     [Fact]

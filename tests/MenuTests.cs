@@ -316,7 +316,7 @@ public class MenuTests : EngineTest
         Menu("Outro", () =>
         {
             credits = Make("Credits", null, typeof(Scrollbar)).GetComponent<Scrollbar>();
-            Set(credits.gameObject.AddComponent<CreditsScroll>(), "minValue", 0.2f);
+            Set(credits.gameObject.AddComponent<CreditsScroll>(), "minValue", 0f);
             Set(credits.GetComponent<CreditsScroll>(), "maxValue", 0.9f);
             end = Make("EndCredits", null, typeof(RectTransform)).AddComponent<EndCredits>();
             end.startCreditsPos = Make("Start").transform;

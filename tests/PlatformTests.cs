@@ -51,7 +51,7 @@ public class PlatformTests : EngineTest
         Level(l =>
         {
             platform = Platform<RotatingPlatform>("Rotating", new Vector3(10, 0, 0));
-            Set(platform, "rotateSpeed", 850f);
+            Set(platform, "rotateSpeed", 450f);
             Set(platform, "timer", 0.2f);
             platform.axis = RotatingPlatform.Axis.Y;
             platform.clockwise = true;
@@ -117,8 +117,7 @@ public class PlatformTests : EngineTest
         Assert.Equal(EMovState.MS_MOVING, bloc.MoveState);
     }
 
-    [Fact]
-    public void AlongWaypointsItGoesToTheEndAndBack()
+    static TranslateBloc Shuttle(bool loop)
     {
         TranslateBloc bloc = null;
         Level(l =>
@@ -126,7 +125,7 @@ public class PlatformTests : EngineTest
             GameObject holder = Make("Holder");
             bloc = Mover("Shuttle", new Vector3(10, 0, 0), true, "TyTr_ToDest");
             bloc.transform.SetParent(holder.transform);
-            bloc.autoLoop = true;
+            bloc.autoLoop = loop;
             for (int i = 1; i <= 2; i++)
             {
                 GameObject wp = Make("Waypoint" + i, holder.transform);
@@ -134,9 +133,25 @@ public class PlatformTests : EngineTest
                 bloc._listPosDest.Add(new PosDest { go = wp });
             }
         });
+        return bloc;
+    }
+
+    [Fact]
+    public void AlongWaypointsItGoesToTheEndAndBack()
+    {
+        TranslateBloc bloc = Shuttle(true);
         Assert.Equal(3, bloc._listPosDest.Count);
         Assert.True(StepUntil(() => bloc.transform.position.x > 13.99f, 2000));
         Assert.True(StepUntil(() => bloc.transform.position.x < 10.01f, 2000));
+    }
+
+    [Fact]
+    public void WithoutLoopingEachLegStartsAtTheWaypointReached()
+    {
+        TranslateBloc bloc = Shuttle(false);
+        float x = 10;
+        Assert.True(StepUntil(() => bloc.transform.position.x < x - 0.01f || (x = bloc.transform.position.x) == 14, 2000));
+        Assert.Equal(14, bloc.transform.position.x);
     }
 
     [Fact]
@@ -151,14 +166,20 @@ public class PlatformTests : EngineTest
             stepper = Make("Stepper").AddComponent<RotateBloc>();
             stepper.isActiv = true;
             stepper.isLoop = false;
-            stepper.m_Rotate.Add(new CRotate { AxisX = false, AxisY = true, angle = 30, speed = 90 });
-            stepper.m_Rotate.Add(new CRotate { AxisX = false, AxisY = true, angle = -10, speed = 90 });
+            stepper.m_Rotate.Add(new CRotate { AxisX = false, AxisY = true, angle = 90, speed = 90 });
+            stepper.m_Rotate.Add(new CRotate { AxisX = false, AxisY = true, angle = -90, speed = 90 });
         });
         Host.Steps(48);
         Assert.Equal(90, Yaw(spinner));
         Assert.True(StepUntil(() => !stepper.isActiv));
-        // Steps compare the rotation's raw components, in degrees, with their angle.
-        Assert.Equal(-10, stepper.transform.localRotation.y * 57.29578f, 0);
+        Assert.Equal(270, Yaw(stepper), 0);
+
+        // The first switch sets it moving, the second pauses it.
+        spinner.Switch();
+        spinner.Switch();
+        float yaw = spinner.transform.eulerAngles.y;
+        Host.Steps(10);
+        Assert.Equal(yaw, spinner.transform.eulerAngles.y);
     }
 
     [Fact]

@@ -116,7 +116,7 @@ public class LadderTests : EngineTest
     public void ClimbsFromBelowAndLeavesAtTheTop()
     {
         LevelObjects level = LadderLevel();
-        Host.Axis("Vertical", 1);
+        Host.Axis("Vertical", 0.7f);
         Assert.True(StepUntil(() => level.Player.IsClimping, 100));
         Near(new Vector3(0.1f, 0.3f, 4.7f), level.Player.transform.position);
         Host.Step();
@@ -135,7 +135,7 @@ public class LadderTests : EngineTest
     {
         LevelObjects level = LadderLevel();
         level.Player.transform.SetPositionAndRotation(new Vector3(0, 4, 7), Quaternion.Euler(0, 180, 0));
-        Host.Axis("Vertical", -1);
+        Host.Axis("Vertical", -0.7f);
         Assert.True(StepUntil(() => level.Player.IsClimping, 100));
         Near(new Vector3(0, 3.5f, 4.75f), level.Player.transform.position);
 
@@ -241,6 +241,21 @@ public class CameraTests : EngineTest
         Toolbox.Get<LevelCameraManager>().noCameraMovement = true;
         LevelObjects level = Level(l => Dolly(l));
         Assert.True(level.Cameras.cameras[2].activeSelf);
+    }
+
+    [Fact]
+    public void AfterADeathAndAWinTheNextLevelPlaysItsEntrance()
+    {
+        LevelObjects level = Level();
+        level.Player.Die();
+        Host.Steps(140);
+        level.Big.transform.position = level.Player.transform.position + Vector3.up;
+        Host.Step();
+        level.UI.Continue();
+        Host.Steps(120);
+        Assert.Equal("LevelChoiceMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        level = Level(l => Dolly(l));
+        Assert.True(level.Cameras.cameras[1].activeSelf);
     }
 
     [Fact]

@@ -158,7 +158,7 @@ public class SelectionTests : EngineTest
         {
             d.worlds[0].levels[0].isFinished = true;
             d.worlds[0].levels[0].gems = new[] { 1, 0, 1 };
-            d.worlds[0].levels[0].timerRecord = 65;
+            d.worlds[0].levels[0].timerRecord = 59.7f;
         });
         Toolbox.Get<SaveManager>().LoadSave(0);
         LevelChoice();
@@ -166,7 +166,7 @@ public class SelectionTests : EngineTest
         rings[0].isControllerEnabled = true;
         Host.Steps(5);
         Assert.Equal("Gems collected :", PlanetText(1));
-        Assert.Equal("Record : 00:01:05", PlanetText(2));
+        Assert.Equal("Record : 00:00:59", PlanetText(2));
         Assert.Equal(new[] { 1f, 0.5f, 1f }, planetTexts.transform.GetChild(1).GetComponentsInChildren<RawImage>().Select(r => r.color.a));
         Assert.False(planetTexts.transform.GetChild(3).gameObject.activeSelf);
 
@@ -377,5 +377,29 @@ public class SpeedrunTests : EngineTest
         Assert.Equal("05:00.000", ((GameObject)Get(any, "TotalTime")).GetComponentInChildren<Text>().text);
         Assert.False(((GameObject)Get(hundred, "TotalTime")).activeSelf);
         Assert.True(((GameObject)Get(hundred, "NoRecord")).activeSelf);
+    }
+
+    [Fact]
+    public void StoryPlayAfterTheRecordsScreenIsNoSpeedrun()
+    {
+        EditSave(d => d.worlds[0].levels[0].gems = new[] { 0, 1, 0 });
+        Menus menus = null;
+        Host.Load("SpeedrunRecap", () =>
+        {
+            MainCamera();
+            menus = Make("@Menu").AddComponent<Menus>();
+            Records(UpdateTimersText.HoloType.Any);
+        });
+        Host.Step();
+        Host.Scenes["Loading"] = () => Make("Loader").AddComponent<LoaderCallback>();
+        menus.LoadScene("LevelChoiceMenu");
+        Assert.True(StepUntil(() => Scene == "LevelChoiceMenu", 10));
+
+        LevelObjects level = Level();
+        Assert.Equal("Hologram", level.Medium[1].visual.GetComponent<Renderer>().sharedMaterials[0].name);
+        level.Big.transform.position = level.Player.transform.position + Vector3.up;
+        Host.Step();
+        level.UI.Continue();
+        Assert.True(StepUntil(() => Scene == "LevelChoiceMenu", 200));
     }
 }

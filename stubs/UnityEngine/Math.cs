@@ -30,6 +30,11 @@ namespace UnityEngine
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+        public static float DeltaAngle(float current, float target)
+        {
+            float d = ((target - current) % 360 + 360) % 360;
+            return d > 180 ? d - 360 : d;
+        }
     }
 
     public struct Vector2
@@ -111,7 +116,7 @@ namespace UnityEngine
             if (angle > maxRadiansDelta)
             {
                 Vector3 axis = Cross(from, to);
-                if (axis.sqrMagnitude < 1e-10f) axis = Math.Abs(from.y) < 0.99f ? Cross(from, up) : Cross(from, right);
+                if (axis.sqrMagnitude < 1e-10f) axis = Math.Abs(from.y) < 0.99f ? Cross(Cross(from, up), from) : Cross(from, right);
                 dir = Quaternion.AngleAxis(maxRadiansDelta * Mathf.Rad2Deg, axis) * from;
             }
             float mag = curMag + Mathf.Clamp(tarMag - curMag, -maxMagnitudeDelta, maxMagnitudeDelta);
