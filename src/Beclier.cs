@@ -64,6 +64,7 @@ public class Beclier : MonoBehaviour
                 // runs this frame.
                 if(!this.isPlayerAttackable()){
                     this.currentState = State.Searching;
+                    this.anim.SetBool("isPreparing", false);
                 }
                 this.aimingTimer -= Time.deltaTime;
                 if(this.aimingTimer < 0){
@@ -90,7 +91,7 @@ public class Beclier : MonoBehaviour
                     float gravityEffectOnY = this.rb.velocity.y;
                     // The speed factor is chargingTimer/chargingTime/2 + chargingTime/2, which
                     // mixes a ratio with a time. With chargingTime 2 it falls from 1.5 to 1.
-                    newVelocity = this.transform.forward * this.chargeSpeed * Time.deltaTime * (this.chargingTimer/this.chargingTime/2 + this.chargingTime/2);
+                    newVelocity = this.transform.forward * this.chargeSpeed * Time.fixedDeltaTime * (this.chargingTimer/this.chargingTime/2 + this.chargingTime/2);
                     // The vertical velocity is kept so gravity still acts during the charge.
                     newVelocity.y = gravityEffectOnY;
                     this.rb.velocity = newVelocity;

@@ -78,7 +78,7 @@ public class BoxTriggerPressurePlate : MonoBehaviour {
         {
             if (!BlocOnPlateform)
             {
-                this.transform.position = hitPosition;
+                this.transform.position = new Vector3(transform.position.x, hitPosition.y, transform.position.z);
                 BlocOnPlateform = true;
             }
         }

@@ -42,9 +42,7 @@ public class EventBackground : MonoBehaviour
                     GameObject _shootingStar = Instantiate(prefabShootingStar, _posStar, Quaternion.identity);
 
                     Vector3 _targetDir = player.transform.position - _shootingStar.transform.position;
-                    // LookAt is given a direction as if it were a point, so the facing depends on
-                    // where the star is placed.
-                    _shootingStar.transform.LookAt(_targetDir);
+                    _shootingStar.transform.LookAt(_shootingStar.transform.position + _targetDir);
 
                     int _reverse = Random.Range(0, 2) == 1 ? 1 : -1;
 

@@ -45,9 +45,9 @@ public class LeverBloc : MonoBehaviour
             if(i.MoveState == EMovState.MS_INVALID)
             {
                 gameObject.GetComponent<MeshRenderer>().material = colorEvent[0];
-                if(FindObjectOfType<LeverBloc>().gameObject)
+                if(gameObject)
                 {
-                    GameObject uneLeverBloc = FindObjectOfType<LeverBloc>().gameObject;
+                    GameObject uneLeverBloc = gameObject;
                     uneLeverBloc.GetComponent<MeshRenderer>().material = uneLeverBloc.GetComponent<LeverBloc>().colorEvent[0];
                 }
                 

@@ -35,7 +35,7 @@ public class Meteor : MonoBehaviour
 
         transform.Translate(Vector3.down * speed * Time.deltaTime);
 
-        Vector3 down = transform.position - Vector3.down * transform.localScale.y / 2;
+        Vector3 down = transform.position + Vector3.down * transform.localScale.y / 2;
         RaycastHit hit;
         Vector3 forward = -transform.up;
         if (Physics.Raycast(down, forward, out hit))

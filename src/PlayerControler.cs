@@ -173,7 +173,7 @@ public class PlayerControler : MonoBehaviour
                 Direction = Vector3.Cross(normalGround, perpDirection);
             if (IsPushing)
                 speed /= 3;
-            finalSpeed = Direction * (isFalling ? speed * aerialSpeedFactor : speed) * Time.deltaTime;
+            finalSpeed = Direction * (isFalling ? speed * aerialSpeedFactor : speed) * Time.fixedDeltaTime;
         }
 
         if (isGrounded && normalGround != Vector3.up)
@@ -187,10 +187,10 @@ public class PlayerControler : MonoBehaviour
                 slide.Normalize();
 
                 // slide2 points down the slope along the steepest line; 300 is multiplied by
-                // deltaTime so the slide push scales with the frame time.
+                // the fixed step, as the walking speed is, so the slide is the same at any frame rate.
                 Vector3 slide2 = Vector3.Cross(new Vector3(slide.z, slide.y, -slide.x), normalGround);
                 slide2.Normalize();
-                finalSpeed += slide2 * Time.deltaTime * 300;
+                finalSpeed += slide2 * Time.fixedDeltaTime * 300;
             }
         }
         else
@@ -352,7 +352,7 @@ public class PlayerControler : MonoBehaviour
             Direction += forward * movement.y;
             // Climbing moves at half speed along the player's up axis; horizontal input is
             // ignored.
-            finalSpeed = movement.y * upPlayer * (speed / 2f) * Time.deltaTime;
+            finalSpeed = movement.y * upPlayer * (speed / 2f) * Time.fixedDeltaTime;
 
 
         }

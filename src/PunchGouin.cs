@@ -196,9 +196,11 @@ public class PunchGouin : MonoBehaviour
                 direction.y = rb.velocity.y;
             }
 
-            // Velocity is scaled by deltaTime, so the effective speed depends on frame time; speed
-            // must be tuned with that in mind.
-            Vector3 movement = direction * speed * Time.deltaTime;
+            // Velocity is scaled by the fixed step, a constant, so the speed is the same at any
+            // frame rate; in the air the vertical velocity is kept as it is.
+            Vector3 movement = direction * speed * Time.fixedDeltaTime;
+            if (!isGrounded)
+                movement.y = rb.velocity.y;
 
             rb.velocity = movement;
 

@@ -104,27 +104,27 @@ public class RotatingPlatform : MonoBehaviour, IInteractable, ISwitchable
     private void CheckLimit()
     {
         // A 1-degree tolerance is used because eulerAngles rarely lands exactly on 90 after float
-        // steps; angles are read in 0 to 360.
+        // steps; the difference is taken across 0, so 359.9 counts as 0.
         float espilon = 1;
         switch (axis)
         {
             case Axis.X:
-                if (transform.eulerAngles.x <= (int)angleLimit1+ espilon && transform.eulerAngles.x >= (int)angleLimit1 - espilon ||
-                    transform.eulerAngles.x <= (int)angleLimit2 + espilon && transform.eulerAngles.x >= (int)angleLimit2 - espilon)
+                if (Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.x, (int)angleLimit1)) <= espilon ||
+                    Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.x, (int)angleLimit2)) <= espilon)
                 {
                     clockwise = !clockwise;
                 }
                 break;
             case Axis.Y:
-                if (transform.eulerAngles.y <= (int)angleLimit1 + espilon && transform.eulerAngles.y >= (int)angleLimit1 - espilon ||
-                    transform.eulerAngles.y <= (int)angleLimit2 + espilon && transform.eulerAngles.y >= (int)angleLimit2 - espilon)
+                if (Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.y, (int)angleLimit1)) <= espilon ||
+                    Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.y, (int)angleLimit2)) <= espilon)
                 {
                     clockwise = !clockwise;
                 }
                 break;
             case Axis.Z:
-                if (transform.eulerAngles.z <= (int)angleLimit1 + espilon && transform.eulerAngles.z >= (int)angleLimit1 - espilon ||
-                    transform.eulerAngles.z <= (int)angleLimit2 + espilon && transform.eulerAngles.z >= (int)angleLimit2 - espilon)
+                if (Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.z, (int)angleLimit1)) <= espilon ||
+                    Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.z, (int)angleLimit2)) <= espilon)
                 {
                     clockwise = !clockwise;
                 }

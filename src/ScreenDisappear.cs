@@ -40,7 +40,7 @@ public class ScreenDisappear : MonoBehaviour
             {
                 actualScale.x -= closingSpeed * Time.deltaTime;
             }
-            else if (actualScale.y >= -0.03f)
+            else if (actualScale.y >= 0.03f)
             {
                 actualScale.y -= closingSpeed * Time.deltaTime;
             }

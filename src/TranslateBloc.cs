@@ -120,6 +120,8 @@ public class TranslateBloc : TransformBloc
             ini.go = start.gameObject;
             // Inserted at index 0 with a wait, so looping back to the start pauses there too.
             _listPosDest.Insert(0, ini);
+            // With no waypoint set, the start is the only point and the platform stops there.
+            currDestination = Mathf.Min(currDestination, _listPosDest.Count - 1);
         }
 
         if (typeTranslate == ETypeTranslate.TyTr_SimpleMove )

@@ -75,8 +75,8 @@ public class UpdateTimersText: MonoBehaviour
         //PARSE
         int minutes = Mathf.FloorToInt(totalTime / 60F);
         int seconds = Mathf.FloorToInt(totalTime - minutes * 60);
-        // The fraction can give 999.6 ms, which ToString("000") rounds up to "1000".
-        float milliseconds = (totalTime - Mathf.FloorToInt(totalTime)) * 1000;
+        // Cut down as the seconds are, so 999.6 ms shows 999, not "1000".
+        float milliseconds = Mathf.Floor((totalTime - Mathf.FloorToInt(totalTime)) * 1000);
 
         return minutes.ToString("00") + ":" + seconds.ToString("00") + "." + milliseconds.ToString("000");
     }

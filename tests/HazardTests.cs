@@ -322,6 +322,24 @@ public class HazardTests : EngineTest
     }
 
     [Fact]
+    public void ThePunchEnemyFallsUnderGravityAloneWhileItWalks()
+    {
+        PunchGouin enemy = null;
+        Level(l =>
+        {
+            enemy = Enemy<PunchGouin>("PunchGouin", new Vector3(0, 5, 9), out _).GetComponent<PunchGouin>();
+            enemy.GetComponent<Rigidbody>().useGravity = true;
+            Set(enemy, "rallyPoint", Make("Rally").transform);
+            ((Transform)Get(enemy, "rallyPoint")).position = new Vector3(0, 0, 14);
+            Set(enemy, "speed", 200f);
+        });
+        Host.Steps(25);
+        // About half a second of gravity: -9.81 times 0.54 s.
+        Assert.InRange(enemy.GetComponent<Rigidbody>().velocity.y, -5.5f, -5f);
+        Assert.True(enemy.transform.position.z > 9.5f);
+    }
+
+    [Fact]
     public void TheChargingEnemyAimsWhileThePlayerIsInSightThenCharges()
     {
         Beclier enemy = null;
@@ -343,8 +361,9 @@ public class HazardTests : EngineTest
         Assert.True(StepUntil(() => anim.GetBool("isCharging"), 40));
         Assert.True(Vector3.Angle(enemy.transform.forward, new Vector3(-2, 0, -5)) < 2);
         Assert.Single(Playing("whoosh_02"));
-        Host.Steps(20);
-        Assert.True(enemy.transform.position.z < 8);
+        // At twice the frame rate it covers as much ground in 0.4 s.
+        Host.Steps(40, 0.01f);
+        Assert.InRange(enemy.transform.position.z, 5.5f, 7f);
         Assert.True(StepUntil(() => !anim.GetBool("isCharging"), 60));
     }
 }

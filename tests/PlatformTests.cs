@@ -51,8 +51,9 @@ public class PlatformTests : EngineTest
         Level(l =>
         {
             platform = Platform<RotatingPlatform>("Rotating", new Vector3(10, 0, 0));
-            Set(platform, "rotateSpeed", 450f);
-            Set(platform, "timer", 0.2f);
+            // At 6 degrees a frame, the way back to 0 ends at 359.99997.
+            Set(platform, "rotateSpeed", 300f);
+            Set(platform, "timer", 0.4f);
             platform.axis = RotatingPlatform.Axis.Y;
             platform.clockwise = true;
             platform.fullTurn = false;
@@ -61,7 +62,7 @@ public class PlatformTests : EngineTest
         });
         platform.Switch();
         var rests = new List<float> { Yaw(platform) };
-        for (int i = 0; i < 70; i++)
+        for (int i = 0; i < 130; i++)
         {
             Host.Step();
             if (Yaw(platform) % 90 == 0 && Yaw(platform) != rests.Last()) rests.Add(Yaw(platform));

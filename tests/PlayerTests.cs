@@ -27,6 +27,12 @@ public class PlayerTests : EngineTest
         Host.Axis("Horizontal", 0);
         Host.Steps(2);
         Assert.False(anim.GetBool("isMoving"));
+
+        // At twice the frame rate a second of walking covers the same ground.
+        level.Player.transform.position = Vector3.zero;
+        Host.Axis("Vertical", 1);
+        Host.Steps(100, 0.01f);
+        Assert.InRange(level.Player.transform.position.x, 5f, 7f);
     }
 
     [Fact]

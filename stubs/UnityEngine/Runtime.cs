@@ -11,6 +11,7 @@ namespace UnityEngine
     {
         public static float deltaTime, unscaledDeltaTime, time;
         public static float timeScale = 1;
+        public static float fixedDeltaTime = 0.02f;
     }
 
     public enum KeyCode
