@@ -24,10 +24,10 @@ namespace UnityEngine
 
         /// <summary>Unit mass; a force acts for one fixed step of 0.02 s.</summary>
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) =>
-            velocity += mode == ForceMode.Force || mode == ForceMode.Acceleration ? force * 0.02f : force;
+            velocity += mode == ForceMode.Force || mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime : force;
 
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) =>
-            angularVelocity += mode == ForceMode.Force || mode == ForceMode.Acceleration ? torque * 0.02f : torque;
+            angularVelocity += mode == ForceMode.Force || mode == ForceMode.Acceleration ? torque * Time.fixedDeltaTime : torque;
 
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
         {
