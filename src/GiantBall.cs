@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class GiantBall : MonoBehaviour
 {
-    private float manMax = 3.5f;
+    private float maxSpeed = 3.5f;
 
     private Rigidbody rb;
 
@@ -28,10 +28,10 @@ public class GiantBall : MonoBehaviour
 		}
 
 		// Speed is capped at 3.5 keeping direction, e.g. velocity 7 forward becomes 3.5 forward.
-		if (rb.velocity.magnitude > manMax)
+		if (rb.velocity.magnitude > maxSpeed)
         {
             Vector3 temp = rb.velocity.normalized;
-            rb.velocity = (temp * manMax);
+            rb.velocity = (temp * maxSpeed);
         }
     }
 

@@ -219,10 +219,10 @@ public abstract class InteractObject : MonoBehaviour
         objectPosition.y = 0;
         // Angle between the flattened direction to the object and where the player faces; under 70
         // degrees either side counts as facing.
-        float angle30 = Vector3.SignedAngle(objectPosition, playerTransform.forward, Vector3.up);
+        float angle = Vector3.SignedAngle(objectPosition, playerTransform.forward, Vector3.up);
 
         // Closer than about 0.45 units (squared 0.2), any facing is accepted.
-        return ((angle30 < 70 && angle30 > -70) || objectPosition.sqrMagnitude < 0.2f);
+        return ((angle < 70 && angle > -70) || objectPosition.sqrMagnitude < 0.2f);
     }
 
     //Check all requirements to be used

@@ -20,7 +20,7 @@ public class Ladder : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        var test = Player.GetComponent<PlayerControler>();
+        var playerControler = Player.GetComponent<PlayerControler>();
         RaycastHit hitHigh, hitLow;
         // Upward ray in front of the ladder; no hit on another Ladder means this piece is the top
         // of the ladder.
@@ -29,30 +29,30 @@ public class Ladder : MonoBehaviour
         bool isLowCollion = Physics.Raycast(this.transform.position + (this.transform.forward * 0.1f), Vector3.down * 0.8f, out hitLow, 0.8f);
         isHighCollion = isHighCollion && hitHigh.collider.GetComponent<Ladder>() != null;
         
-        if (isLowCollion && hitLow.collider.GetComponent<Ladder>() == null && isCollision && !test.IsClimping && Player.transform.position.y < this.transform.position.y)
+        if (isLowCollion && hitLow.collider.GetComponent<Ladder>() == null && isCollision && !playerControler.IsClimping && Player.transform.position.y < this.transform.position.y)
         {
-            var vector = this.transform.forward;
-            var vector1 = test.Direction;
+            var forward = this.transform.forward;
+            var direction = playerControler.Direction;
             // Angle between the player's direction and the way into the ladder; climbing from
             // below needs under 40 degrees.
-            var test2 = Mathf.Acos(Vector3.Dot(-vector, vector1) / ((-vector).magnitude * vector1.magnitude)) * Mathf.Rad2Deg;
-            if (test2 < 40)
+            var angle = Mathf.Acos(Vector3.Dot(-forward, direction) / ((-forward).magnitude * direction.magnitude)) * Mathf.Rad2Deg;
+            if (angle < 40)
             {
-                test.IsClimping = true;
+                playerControler.IsClimping = true;
                 // Moves the player onto the rungs, slightly sideways and lower, keeping their
                 // rotation.
                 Player.transform.SetPositionAndRotation(transform.position + this.transform.forward * 0.3f - this.transform.right * 0.1f + Vector3.down * 0.2f, Player.transform.rotation);
             }
         }
-        if (!isHighCollion && !test.IsClimping && isCollision && Player.transform.position.y > this.transform.position.y)
+        if (!isHighCollion && !playerControler.IsClimping && isCollision && Player.transform.position.y > this.transform.position.y)
         {
-            var vector = this.transform.forward;
-            var vector1 = test.Direction;
+            var forward = this.transform.forward;
+            var direction = playerControler.Direction;
             // From above the player has to move along the ladder's forward, within 50 degrees.
-            var test2 = Mathf.Acos(Vector3.Dot(vector,vector1) / (vector.magnitude * vector1.magnitude)) * Mathf.Rad2Deg;
-            if (test2 < 50)
+            var angle = Mathf.Acos(Vector3.Dot(forward,direction) / (forward.magnitude * direction.magnitude)) * Mathf.Rad2Deg;
+            if (angle < 50)
             {
-                test.IsClimping = true;
+                playerControler.IsClimping = true;
                 Player.transform.SetPositionAndRotation(transform.position + this.transform.forward * 0.25f, Player.transform.rotation);
                 
             }

@@ -6,17 +6,17 @@ using UnityEngine.UI;
 /// </summary>
 public class LoadingProgressBar : MonoBehaviour
 {
-    private Slider image;
+    private Slider slider;
 
     private void Awake()
     {
-        image = GetComponent<Slider>();
+        slider = GetComponent<Slider>();
     }
 
 
     // Update is called once per frame
     void Update()
     {
-        image.value = Toolbox.Instance.Get<LoaderManager>().GetLoadingProgress();
+        slider.value = Toolbox.Instance.Get<LoaderManager>().GetLoadingProgress();
     }
 }

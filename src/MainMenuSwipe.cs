@@ -14,7 +14,7 @@ public class MainMenuSwipe: MonoBehaviour
     float[] buttonPos;
     float distance;
     int CurrentButtonIndex = 0;
-    float IsButtonSelected = 0;
+    float selectionMatches = 0;
 
     /// <summary>
     /// When several swipe menus are active, only the one whose priority is at least every other
@@ -101,7 +101,7 @@ public class MainMenuSwipe: MonoBehaviour
                     {
                         LatestButtonSelected = EventSystem.current.currentSelectedGameObject;
                         CurrentButtonIndex = i;
-                        IsButtonSelected++;
+                        selectionMatches++;
                         // A 0.1 lerp each frame moves the bar 10% of the remaining gap, so the
                         // approach slows down and depends on frame rate.
                         scrollBar.GetComponent<Scrollbar>().value = Mathf.Lerp(scrollBar.GetComponent<Scrollbar>().value, buttonPos[CurrentButtonIndex], 0.1f);
@@ -121,9 +121,9 @@ public class MainMenuSwipe: MonoBehaviour
                 }
                 
             }
-            // IsButtonSelected only ever grows, so this restore runs only until the first match
+            // selectionMatches only ever grows, so this restore runs only until the first match
             // has been found.
-            if (IsButtonSelected <= 0)
+            if (selectionMatches <= 0)
             {
                 EventSystem.current.SetSelectedGameObject(LatestButtonSelected);
             }

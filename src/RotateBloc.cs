@@ -88,16 +88,16 @@ public class RotateBloc : TransformBloc
     public void Rotate()
     {
         // Each enabled axis adds a unit vector, e.g. X and Z on gives (1,0,1).
-        Vector3 Truthrotate = Vector3.right * Convert.ToInt32(m_Rotate[currentRotation].AxisX) + Vector3.up * Convert.ToInt32(m_Rotate[currentRotation].AxisY) + Vector3.forward * Convert.ToInt32(m_Rotate[currentRotation].AxisZ);
+        Vector3 rotationAxis = Vector3.right * Convert.ToInt32(m_Rotate[currentRotation].AxisX) + Vector3.up * Convert.ToInt32(m_Rotate[currentRotation].AxisY) + Vector3.forward * Convert.ToInt32(m_Rotate[currentRotation].AxisZ);
         // sens is ±1, the sign of angle; an angle of 0 gives NaN.
         float sens = (m_Rotate[currentRotation].angle) / Mathf.Abs(m_Rotate[currentRotation].angle);
-        Truthrotate *= sens;
+        rotationAxis *= sens;
         // Compares the local rotation's angles, read from -180 to 180, with the target angle; a
         // single looping step skips this and spins forever.
-        if (Vector3.Distance(new Vector3(Mathf.DeltaAngle(0, transform.localRotation.eulerAngles.x), Mathf.DeltaAngle(0, transform.localRotation.eulerAngles.y), Mathf.DeltaAngle(0, transform.localRotation.eulerAngles.z)),Truthrotate * m_Rotate[currentRotation].angle * sens ) >= 1f
+        if (Vector3.Distance(new Vector3(Mathf.DeltaAngle(0, transform.localRotation.eulerAngles.x), Mathf.DeltaAngle(0, transform.localRotation.eulerAngles.y), Mathf.DeltaAngle(0, transform.localRotation.eulerAngles.z)),rotationAxis * m_Rotate[currentRotation].angle * sens ) >= 1f
             || isLoop && m_Rotate.Count == 1)
         {
-            transform.Rotate(Truthrotate * m_Rotate[currentRotation].speed * Time.deltaTime);
+            transform.Rotate(rotationAxis * m_Rotate[currentRotation].speed * Time.deltaTime);
         }
         else
         {

@@ -111,9 +111,9 @@ public class SaveManager : MonoBehaviour
         sd.worlds[0].levels[0].isLocked = false;
 
         // WriteAllText does not create the Saves folder, so it must already exist.
-        string json = Application.streamingAssetsPath + "/Saves/save" + _id.ToString() + ".json";
+        string path = Application.streamingAssetsPath + "/Saves/save" + _id.ToString() + ".json";
         string save = JsonUtility.ToJson(sd, true);
-        System.IO.File.WriteAllText(json, save);
+        System.IO.File.WriteAllText(path, save);
     }
 
     /// <summary>
@@ -122,8 +122,8 @@ public class SaveManager : MonoBehaviour
     /// </summary>
     public void SaveProgress(int gem1, int gem2, int gem3)
     {
-        string json = Application.streamingAssetsPath + "/Saves/save" + currentSave.ToString() + ".json";
-        string save = System.IO.File.ReadAllText(json);
+        string path = Application.streamingAssetsPath + "/Saves/save" + currentSave.ToString() + ".json";
+        string save = System.IO.File.ReadAllText(path);
         currentSaveData = JsonUtility.FromJson<SaveData>(save);
 
         // Needs a LevelManager in the scene.
@@ -175,13 +175,13 @@ public class SaveManager : MonoBehaviour
         currentSaveData.totalTime += FindObjectOfType<LevelManager>().timerRecord;
 
         save = JsonUtility.ToJson(currentSaveData, true);
-        System.IO.File.WriteAllText(json, save);
+        System.IO.File.WriteAllText(path, save);
     }
 
     public void UnlockNextLevel()
     {
-        string json = Application.streamingAssetsPath + "/Saves/save" + currentSave.ToString() + ".json";
-        string save = System.IO.File.ReadAllText(json);
+        string path = Application.streamingAssetsPath + "/Saves/save" + currentSave.ToString() + ".json";
+        string save = System.IO.File.ReadAllText(path);
         currentSaveData = JsonUtility.FromJson<SaveData>(save);
 
         for (int i = 0; i < currentSaveData.worlds[currentWorldId].levels[currentLevelId].gems.Length; i++)
@@ -207,7 +207,7 @@ public class SaveManager : MonoBehaviour
 
         save = JsonUtility.ToJson(currentSaveData, true);
 
-        System.IO.File.WriteAllText(json, save);
+        System.IO.File.WriteAllText(path, save);
 
     }
 
@@ -216,16 +216,16 @@ public class SaveManager : MonoBehaviour
     /// </summary>
     public SaveData GetSave(int id)
     {
-        string json = Application.streamingAssetsPath + "/Saves/save" + id.ToString() + ".json";
-        string save = System.IO.File.ReadAllText(json);
+        string path = Application.streamingAssetsPath + "/Saves/save" + id.ToString() + ".json";
+        string save = System.IO.File.ReadAllText(path);
 
         return JsonUtility.FromJson<SaveData>(save);
     }
 
     public void LoadSave(int id)
     {
-        string json = Application.streamingAssetsPath + "/Saves/save" + id.ToString() + ".json";
-        string save = System.IO.File.ReadAllText(json);
+        string path = Application.streamingAssetsPath + "/Saves/save" + id.ToString() + ".json";
+        string save = System.IO.File.ReadAllText(path);
         currentSave = id;
 
         currentSaveData = JsonUtility.FromJson<SaveData>(save);
@@ -239,16 +239,16 @@ public class SaveManager : MonoBehaviour
 
         _sd.name = name;
 
-        string json = Application.streamingAssetsPath + "/Saves/save" + id.ToString() + ".json";
+        string path = Application.streamingAssetsPath + "/Saves/save" + id.ToString() + ".json";
         string save = JsonUtility.ToJson(_sd, true);
 
-        System.IO.File.WriteAllText(json, save);
+        System.IO.File.WriteAllText(path, save);
     }
 
     public void EraseSave(int id)
     {
-        string json = Application.streamingAssetsPath + "/Saves/save" + id + ".json";
-        string save = System.IO.File.ReadAllText(json);
+        string path = Application.streamingAssetsPath + "/Saves/save" + id + ".json";
+        string save = System.IO.File.ReadAllText(path);
         SaveData sd;
 
         sd = JsonUtility.FromJson<SaveData>(save);
@@ -257,7 +257,7 @@ public class SaveManager : MonoBehaviour
 
         save = JsonUtility.ToJson(sd, true);
 
-        System.IO.File.WriteAllText(json, save);
+        System.IO.File.WriteAllText(path, save);
     }
 
     /// <summary>
@@ -270,14 +270,14 @@ public class SaveManager : MonoBehaviour
 
     public void UnlockSpeedrun()
     {
-        string json = Application.streamingAssetsPath + "/Saves/save" + currentSave.ToString() + ".json";
-        string save = System.IO.File.ReadAllText(json);
+        string path = Application.streamingAssetsPath + "/Saves/save" + currentSave.ToString() + ".json";
+        string save = System.IO.File.ReadAllText(path);
         currentSaveData = JsonUtility.FromJson<SaveData>(save);
         currentSaveData.isSpeedRunUnlocked = true;
 
         save = JsonUtility.ToJson(currentSaveData, true);
 
-        System.IO.File.WriteAllText(json, save);
+        System.IO.File.WriteAllText(path, save);
     }
 
     /// <summary>

@@ -46,15 +46,15 @@ public class SpeedrunManager : MonoBehaviour
             _speedruns.runs[i].totalTime = float.MaxValue;
         }
 
-        string json = Application.streamingAssetsPath + "/Speedruns/save" + _id.ToString() + ".json";
+        string path = Application.streamingAssetsPath + "/Speedruns/save" + _id.ToString() + ".json";
         string save = JsonUtility.ToJson(_speedruns, true);
-        System.IO.File.WriteAllText(json, save);
+        System.IO.File.WriteAllText(path, save);
     }
 
     public Speedruns GetSave(int _id)
     {
-        string json = Application.streamingAssetsPath + "/Speedruns/save" + _id.ToString() + ".json";
-        string save = System.IO.File.ReadAllText(json);
+        string path = Application.streamingAssetsPath + "/Speedruns/save" + _id.ToString() + ".json";
+        string save = System.IO.File.ReadAllText(path);
 
 
         return JsonUtility.FromJson<Speedruns>(save);
@@ -82,9 +82,9 @@ public class SpeedrunManager : MonoBehaviour
             {
                 // The other type keeps its stored run.
                 previousRun.runs[(int)type] = currentRun.runs[(int)type];
-                string json = Application.streamingAssetsPath + "/Speedruns/save" + saveManager.currentSave.ToString() + ".json";
+                string path = Application.streamingAssetsPath + "/Speedruns/save" + saveManager.currentSave.ToString() + ".json";
                 string save = JsonUtility.ToJson(previousRun, true);
-                System.IO.File.WriteAllText(json, save);
+                System.IO.File.WriteAllText(path, save);
             }
             SceneManager.LoadScene("SaveChoiceMenu");
         }

@@ -20,12 +20,12 @@ public class Tr_MovebyUnit
     };
     public EStateSimpleMove stateSimpleMove;
 
-    private bool TranslateUp = false;
-    private bool TranslateDown = false;
-    private bool TranslateRight = false;
-    private bool TranslateLeft = false;
-    private bool TranslateForward = false;
-    private bool TranslateBack = false;
+    private bool translateUp = false;
+    private bool translateDown = false;
+    private bool translateRight = false;
+    private bool translateLeft = false;
+    private bool translateForward = false;
+    private bool translateBack = false;
 
     /// <summary>
     /// It also divides elapsed time in both translate modes, so 0 gives infinite progress.
@@ -34,12 +34,12 @@ public class Tr_MovebyUnit
 
     private Vector3 v_direct;
     public Vector3 V_direct { get => v_direct; set => v_direct = value; }
-    public bool TranslateUp1 { get => TranslateUp; set => TranslateUp = value; }
-    public bool TranslateDown1 { get => TranslateDown; set => TranslateDown = value; }
-    public bool TranslateRight1 { get => TranslateRight; set => TranslateRight = value; }
-    public bool TranslateLeft1 { get => TranslateLeft; set => TranslateLeft = value; }
-    public bool TranslateForward1 { get => TranslateForward; set => TranslateForward = value; }
-    public bool TranslateBack1 { get => TranslateBack; set => TranslateBack = value; }
+    public bool TranslateUp { get => translateUp; set => translateUp = value; }
+    public bool TranslateDown { get => translateDown; set => translateDown = value; }
+    public bool TranslateRight { get => translateRight; set => translateRight = value; }
+    public bool TranslateLeft { get => translateLeft; set => translateLeft = value; }
+    public bool TranslateForward { get => translateForward; set => translateForward = value; }
+    public bool TranslateBack { get => translateBack; set => translateBack = value; }
 }
 
 /// <summary>
@@ -129,22 +129,22 @@ public class TranslateBloc : TransformBloc
             switch (tr_MovebyUnit.stateSimpleMove)
             {
                 case Tr_MovebyUnit.EStateSimpleMove.EST_TranslateUp:
-                    tr_MovebyUnit.TranslateUp1 = true;
+                    tr_MovebyUnit.TranslateUp = true;
                     break;
                 case Tr_MovebyUnit.EStateSimpleMove.EST_TranslateDown:
-                    tr_MovebyUnit.TranslateDown1 = true;
+                    tr_MovebyUnit.TranslateDown = true;
                     break;
                 case Tr_MovebyUnit.EStateSimpleMove.EST_TranslateRight:
-                    tr_MovebyUnit.TranslateRight1 = true;
+                    tr_MovebyUnit.TranslateRight = true;
                     break;
                 case Tr_MovebyUnit.EStateSimpleMove.EST_TranslateLeft:
-                    tr_MovebyUnit.TranslateLeft1 = true;
+                    tr_MovebyUnit.TranslateLeft = true;
                     break;
                 case Tr_MovebyUnit.EStateSimpleMove.EST_TranslateForward:
-                    tr_MovebyUnit.TranslateForward1 = true;
+                    tr_MovebyUnit.TranslateForward = true;
                     break;
                 case Tr_MovebyUnit.EStateSimpleMove.EST_TranslateBack:
-                    tr_MovebyUnit.TranslateBack1 = true;
+                    tr_MovebyUnit.TranslateBack = true;
                     break;
                 default:
                     break;
@@ -152,12 +152,12 @@ public class TranslateBloc : TransformBloc
 
             // Uses the platform's orientation at Awake; a later rotation won't change the
             // direction.
-            tr_MovebyUnit.V_direct = transform.up * System.Convert.ToInt32(tr_MovebyUnit.TranslateUp1)
-                - transform.up * System.Convert.ToInt32(tr_MovebyUnit.TranslateDown1)
-                + transform.right * System.Convert.ToInt32(tr_MovebyUnit.TranslateRight1)
-                - transform.right * System.Convert.ToInt32(tr_MovebyUnit.TranslateLeft1)
-                + transform.forward * System.Convert.ToInt32(tr_MovebyUnit.TranslateForward1)
-                - transform.forward * System.Convert.ToInt32(tr_MovebyUnit.TranslateBack1)
+            tr_MovebyUnit.V_direct = transform.up * System.Convert.ToInt32(tr_MovebyUnit.TranslateUp)
+                - transform.up * System.Convert.ToInt32(tr_MovebyUnit.TranslateDown)
+                + transform.right * System.Convert.ToInt32(tr_MovebyUnit.TranslateRight)
+                - transform.right * System.Convert.ToInt32(tr_MovebyUnit.TranslateLeft)
+                + transform.forward * System.Convert.ToInt32(tr_MovebyUnit.TranslateForward)
+                - transform.forward * System.Convert.ToInt32(tr_MovebyUnit.TranslateBack)
                 ;
 
             start = new GameObject();
@@ -209,7 +209,7 @@ public class TranslateBloc : TransformBloc
     }
     public void TranslateSimpleMove()
     {
-        if (tr_MovebyUnit.TranslateUp1 || tr_MovebyUnit.TranslateDown1 || tr_MovebyUnit.TranslateRight1 || tr_MovebyUnit.TranslateLeft1 || tr_MovebyUnit.TranslateForward1|| tr_MovebyUnit.TranslateBack1 || autoLoop)
+        if (tr_MovebyUnit.TranslateUp || tr_MovebyUnit.TranslateDown || tr_MovebyUnit.TranslateRight || tr_MovebyUnit.TranslateLeft || tr_MovebyUnit.TranslateForward|| tr_MovebyUnit.TranslateBack || autoLoop)
         {
             // condition for the gameObject go
             if (transform.position != end.transform.position && IsNeedToWait == false)
