@@ -13,9 +13,7 @@ public class CreateSaveFile: MonoBehaviour
             Singleton<Toolbox>.Instance.Get<SaveManager>().CreateSave(Singleton<Toolbox>.Instance.Get<SaveManager>().currentSave, gameObject.GetComponent<UnityEngine.UI.InputField>().text);
 
             // All slot displays are refreshed so the new name shows at once.
-            var temp = FindObjectsOfType<GetSaveInformation>();
-
-            foreach (GetSaveInformation _obj in temp)
+            foreach (GetSaveInformation _obj in FindObjectsOfType<GetSaveInformation>())
             {
                 _obj.updateText();
             }
@@ -31,9 +29,7 @@ public class CreateSaveFile: MonoBehaviour
         {
             Singleton<Toolbox>.Instance.Get<SaveManager>().RenameSave(Singleton<Toolbox>.Instance.Get<SaveManager>().currentSave, gameObject.GetComponent<UnityEngine.UI.InputField>().text);
 
-            var temp = FindObjectsOfType<GetSaveInformation>();
-
-            foreach (GetSaveInformation _obj in temp)
+            foreach (GetSaveInformation _obj in FindObjectsOfType<GetSaveInformation>())
             {
                 _obj.updateText();
             }

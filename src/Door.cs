@@ -109,7 +109,7 @@ public class Door : MonoBehaviour, IInteractable, ISwitchable
     {
         // Lerp(-1,1,0 or 1) gives -1 when closed and +1 when open, so timer moves between 0 and 1
         // at speed per second.
-        timer = Mathf.Clamp01(timer += (speed * Time.deltaTime) * Mathf.Lerp(-1f, 1f, (float)System.Convert.ToInt32(isOpen)));
+        timer = Mathf.Clamp01(timer += (speed * Time.deltaTime) * Mathf.Lerp(-1f, 1f, System.Convert.ToInt32(isOpen)));
 
         if (scaleMode)
         {

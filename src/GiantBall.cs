@@ -30,8 +30,7 @@ public class GiantBall : MonoBehaviour
 		// Speed is capped at 3.5 keeping direction, e.g. velocity 7 forward becomes 3.5 forward.
 		if (rb.velocity.magnitude > maxSpeed)
         {
-            Vector3 temp = rb.velocity.normalized;
-            rb.velocity = (temp * maxSpeed);
+            rb.velocity = rb.velocity.normalized * maxSpeed;
         }
     }
 

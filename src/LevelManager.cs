@@ -250,11 +250,9 @@ public class LevelManager : MonoBehaviour
         FindObjectOfType<WinUI>().canvasWin.SetActive(true);
         FindObjectOfType<WinUI>().screenAppear.enabled = true;
 
-        SaveManager sm = Toolbox.Instance.Get<SaveManager>();
-
         // Compared against the file before SaveProgress below lowers it. A never-finished level
         // holds int.MaxValue, so its first clear is always a new record.
-        if (sm.GetSave(sm.currentSave).worlds[sm.currentWorldId].levels[sm.currentLevelId].timerRecord > timerRecord)
+        if (saveManager.GetSave(saveManager.currentSave).worlds[saveManager.currentWorldId].levels[saveManager.currentLevelId].timerRecord > timerRecord)
         {
             FindObjectOfType<WinUI>().thereIsNewRecord = true;
         }
@@ -276,11 +274,11 @@ public class LevelManager : MonoBehaviour
         timerTxtFinal.text = timerTxtFinal.text + minutes + ":" + seconds;
 
         // Each call rereads the file, so UnlockNextLevel sees what SaveProgress wrote.
-        sm.SaveProgress(mediumGemCount[0], mediumGemCount[1], mediumGemCount[2]);
+        saveManager.SaveProgress(mediumGemCount[0], mediumGemCount[1], mediumGemCount[2]);
 
         if(!IsLastLevel)
         {
-            sm.UnlockNextLevel();
+            saveManager.UnlockNextLevel();
         }
 
     }

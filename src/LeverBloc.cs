@@ -47,8 +47,7 @@ public class LeverBloc : MonoBehaviour
                 gameObject.GetComponent<MeshRenderer>().material = colorEvent[0];
                 if(gameObject)
                 {
-                    GameObject uneLeverBloc = gameObject;
-                    uneLeverBloc.GetComponent<MeshRenderer>().material = uneLeverBloc.GetComponent<LeverBloc>().colorEvent[0];
+                    gameObject.GetComponent<MeshRenderer>().material = gameObject.GetComponent<LeverBloc>().colorEvent[0];
                 }
                 
             }  

@@ -161,9 +161,7 @@ public class Menus : MonoBehaviour
     {
         Singleton<Toolbox>.Instance.Get<SaveManager>().EraseSave(Singleton<Toolbox>.Instance.Get<SaveManager>().currentSave);
 
-        var temp = FindObjectsOfType<GetSaveInformation>();
-
-        foreach(GetSaveInformation _obj in temp)
+        foreach(GetSaveInformation _obj in FindObjectsOfType<GetSaveInformation>())
         {
             _obj.updateText();
         }

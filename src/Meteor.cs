@@ -37,8 +37,7 @@ public class Meteor : MonoBehaviour
 
         Vector3 down = transform.position + Vector3.down * transform.localScale.y / 2;
         RaycastHit hit;
-        Vector3 forward = -transform.up;
-        if (Physics.Raycast(down, forward, out hit))
+        if (Physics.Raycast(down, -transform.up, out hit))
         {
             // Light is moved to just above the ground point below, marking the landing spot.
             light.transform.position = hit.point + transform.up;

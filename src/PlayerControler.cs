@@ -328,7 +328,7 @@ public class PlayerControler : MonoBehaviour
         // The angle between the player's forward and the camera's up picks which way vertical
         // input moves along the wall.
         float slicing = Vector3.Dot(forwardPlayer, forwardCamera) / forwardPlayer.magnitude * forwardCamera.magnitude;
-        slicing = (float)Mathf.Acos(slicing) * Mathf.Rad2Deg;
+        slicing = Mathf.Acos(slicing) * Mathf.Rad2Deg;
         forward.Normalize();
         right.x = forward.z;
         IsMoving = false;

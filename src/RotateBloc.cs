@@ -48,13 +48,9 @@ public class RotateBloc : TransformBloc
         }
         if (IsrandRotate)
         {
-            bool vXril = false;
-            vXril = UnityEngine.Random.Range(0, 2) == 1 ? true : false;
-            m_Rotate[currentRotation].AxisX = vXril;
-            vXril = UnityEngine.Random.Range(0, 2) == 1 ? true : false;
-            m_Rotate[currentRotation].AxisY = vXril;
-            vXril = UnityEngine.Random.Range(0, 2) == 1 ? true : false;
-            m_Rotate[currentRotation].AxisZ = vXril;
+            m_Rotate[currentRotation].AxisX = UnityEngine.Random.Range(0, 2) == 1 ? true : false;
+            m_Rotate[currentRotation].AxisY = UnityEngine.Random.Range(0, 2) == 1 ? true : false;
+            m_Rotate[currentRotation].AxisZ = UnityEngine.Random.Range(0, 2) == 1 ? true : false;
 
             // At least one axis has to be on, otherwise the rotation vector would be zero.
             if (!m_Rotate[currentRotation].AxisX && !m_Rotate[currentRotation].AxisY && !m_Rotate[currentRotation].AxisZ)

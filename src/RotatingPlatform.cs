@@ -64,7 +64,7 @@ public class RotatingPlatform : MonoBehaviour, IInteractable, ISwitchable
 
         if (angleRotation > 0)
         {
-            float rotation = rotateSpeed * Time.deltaTime; ;
+            float rotation = rotateSpeed * Time.deltaTime;
             angleRotation -= rotation;
             if(angleRotation <= 0)
             {

@@ -171,7 +171,7 @@ public class SaveManager : MonoBehaviour
             }
         }
 
-        currentSaveData.percentageFinished = (((float)currentLevelGem / (float)totalLevelGem) * 100);
+        currentSaveData.percentageFinished = (((float)currentLevelGem / totalLevelGem) * 100);
         currentSaveData.totalTime += FindObjectOfType<LevelManager>().timerRecord;
 
         save = JsonUtility.ToJson(currentSaveData, true);
