@@ -127,7 +127,7 @@ public class CameraKit : MonoBehaviour
     void CameraZoom()
     {
         // Checks the traveling camera slot, but the orbits it changes belong to trackingCamera.
-        if (cameras[1])
+        if (cameras[(int)AnimatorState.TRAVELING])
         {
             float _zoomSpeed = 20;
 

@@ -243,7 +243,7 @@ public class LevelManager : MonoBehaviour
         // The level is left won, so the next one plays its entrance even after a death here.
         levelEntrance.noCameraMovement = false;
         playerControler.Celebrate();
-        FindObjectOfType<CameraKit>().ChangeAnimatorState(0);
+        FindObjectOfType<CameraKit>().ChangeAnimatorState((int)CameraKit.AnimatorState.CLOSE_UP);
         Toolbox.Instance.Get<AudioManager>().StopAll();
         Toolbox.Instance.Get<AudioManager>().Play("LevelWinMusic", Camera.main.gameObject, "Musics", loop: true, positional: false);
         Toolbox.Instance.Get<AudioManager>().Play("LevelWinSound", Camera.main.gameObject, "InGame/MainSFX", loop: false, positional: false);

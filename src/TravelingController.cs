@@ -65,7 +65,7 @@ public class TravelingController : MonoBehaviour
             lookAtTransform.GetComponent<CinemachineDollyCart>().m_Position = track.m_PathPosition + 0.05f;
         }
 
-        if (cameraKit.cameras[1].activeInHierarchy)
+        if (cameraKit.cameras[(int)CameraKit.AnimatorState.TRAVELING].activeInHierarchy)
         {
             if (Input.GetKeyDown(KeyCode.Space) || Input.GetAxisRaw("ButtonB") == 1)
             {
